@@ -35,11 +35,7 @@ namespace Mafi.Unity.Audio {
 
 namespace Mafi.Unity.UiToolkit.Component {
     public struct Px {
-        public readonly int Value;
-
-        public Px(int value) {
-            Value = value;
-        }
+        public Px(int value) { }
     }
 
     public enum DisplayState { Active, Hidden }
