@@ -44,6 +44,8 @@ namespace AllTerrainTreePlanting {
                 Log.Info("AllTerrainTreePlanting: Harmony patches applied.");
             } catch (System.Exception ex) {
                 Log.Error("AllTerrainTreePlanting: failed to apply Harmony patches: " + ex);
+                // Undo the patches applied before the failure, so the retry doesn't stack them.
+                if (s_harmony != null) s_harmony.UnpatchAll(HARMONY_ID);
             }
         }
 
