@@ -7,7 +7,6 @@ using Mafi.Unity.UiToolkit.Component;
 using Mafi.Unity.UiToolkit.Library;
 using Mafi.Unity.Ui;
 using Mafi.Unity.Ui.Hud;
-using Mafi.Unity.Audio;
 
 namespace AllTerrainTreePlanting {
     [HarmonyPatch(typeof(UiRoot), MethodType.Constructor,
@@ -34,9 +33,9 @@ namespace AllTerrainTreePlanting {
             typeof(UiContext),
             typeof(NotificationsHud),
             typeof(PinnedProductsHudManager),
-            typeof(Mafi.NewInstanceOf<StatusBarHud>),
-            typeof(Mafi.NewInstanceOf<CurrentResearchDisplayHud>),
-            typeof(Mafi.NewInstanceOf<CalendarControlsHud>),
+            typeof(NewInstanceOf<StatusBarHud>),
+            typeof(NewInstanceOf<CurrentResearchDisplayHud>),
+            typeof(NewInstanceOf<CalendarControlsHud>),
         })]
     internal static class HudButtonInsertPatch {
         [HarmonyPostfix]

@@ -17,7 +17,7 @@ namespace AllTerrainTreePlanting {
         /// Harmony calls this before patching; returning null skips this patch and leaves drag
         /// placement unchanged.
         /// </summary>
-        private static System.Reflection.MethodBase TargetMethod() {
+        private static MethodBase TargetMethod() {
             Type helper = AccessTools.Inner(typeof(StaticEntityMassPlacer), HELPER_TYPE);
             if (helper == null) {
                 Log.Warning("AllTerrainTreePlanting: DragPlacementHelper not found, drag spacing will stay at the game default.");
