@@ -38,11 +38,11 @@ namespace AllTerrainTreePlanting {
                 // A minimum of zero or less means the game applies no spacing for this drag, so it
                 // is left alone.
                 if (computedMin <= 0) return;
-                int s = ModSettingsAccess.Spacing;
+                int spacing = ModSettingsAccess.Spacing;
                 // The game's computed minimum is replaced by a fixed offset of spacing minus one,
                 // matching the radius used for single placement.
                 s_fieldMin.SetValue(__instance, 0);
-                s_fieldOffset.SetValue(__instance, s - 1);
+                s_fieldOffset.SetValue(__instance, spacing - 1);
             } catch (Exception ex) {
                 Log.Error("AllTerrainTreePlanting: drag spacing patch failed: " + ex);
             }

@@ -9,10 +9,9 @@ namespace AllTerrainTreePlanting {
             // Returning true lets the game's own spacing check run, with its own spacing argument.
             if (!ModSettingsAccess.CustomSpacingEnabled) return true;
 
-            int s = ModSettingsAccess.Spacing;
             // Spacing counts the tree itself, so a spacing of 3 forbids trees within 2 tiles: a
             // 5x5 square around the position.
-            __result = !hasTreeWithin(__instance, position, s - 1);
+            __result = !hasTreeWithin(__instance, position, ModSettingsAccess.Spacing - 1);
             return false;
         }
 
