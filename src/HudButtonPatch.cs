@@ -7,12 +7,13 @@ using Mafi.Unity.UiToolkit.Component;
 using Mafi.Unity.UiToolkit.Library;
 using Mafi.Unity.Ui;
 using Mafi.Unity.Ui.Hud;
+using Mafi.Unity.Audio;
 
 namespace AllTerrainTreePlanting {
     [HarmonyPatch(typeof(UiRoot), MethodType.Constructor,
         new Type[] {
             typeof(Mafi.Unity.AssetsDb),
-            typeof(Mafi.Unity.Audio.AudioDb),
+            typeof(AudioDb),
         })]
     internal static class UiRootCapturePatch {
         [HarmonyPostfix]
